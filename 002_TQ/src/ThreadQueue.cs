@@ -46,7 +46,7 @@ namespace TQ
 			return ThreadQueueHelper.GetInstance(inKey, ThreadQueue.DefaultThreadCount);
 		}
 
-		public void AddTask(Action<object, EventArgs> inEventFunction, object inSender, EventArgs inEventArgs, Action<object, EventArgs> inTaskFinishedEvent = null)
+		public void AddTask(Action<object, EventArgs> inEventFunction, object inSender = null, EventArgs inEventArgs = null, Action<object, EventArgs> inTaskFinishedEvent = null)
 		{
 			ControlEventTask task = new ControlEventTask(inEventFunction, inSender, inEventArgs, inTaskFinishedEvent);
 			AddTask(task);
@@ -208,6 +208,10 @@ namespace TQ
 				// reaches run's Sleep after the interrupt still wakes immediately.
 				ThreadState[i] = false;
 			}
+			// Waits until every thread is in its idle wait, so no interrupt from the first AddTask
+			// is left pending in a thread that then runs a task.
+			while (AliveCount > -len)
+				Thread.Sleep(1);
 		}
 
     }

@@ -57,12 +57,12 @@ namespace GothicQuestVerwaltung.Helper
                     {
                         if (tmpElement.From != null || tmpElement.To != null)
                         {
-                            if (tmpElement.FunctionName != null)
+                            if (tmpElement.Text != null)
                             {
                                 // Quotes are stripped and the name lowercased to match the
                                 // FileList keys, e.g. "\"DIA_X_01\"" becomes dia_x_01 and is
                                 // checked as dia_x_01.wav.
-                                string  tmpFileName = tmpElement.FunctionName?.Trim('"').ToLower();
+                                string  tmpFileName = tmpElement.Text?.Trim('"').ToLower();
 
                                 bool isWav = inRuntimeData.FileList.ContainsKey(tmpFileName + ".wav");
 
@@ -99,7 +99,7 @@ namespace GothicQuestVerwaltung.Helper
                                 Output.Append("<td>");
                                 // The first script line that contains the function name supplies
                                 // the spoken text.
-                                var outputFromSkript = gothicScriptPath.FirstOrDefault(inItem => inItem.Contains(tmpElement.FunctionName));
+                                var outputFromSkript = gothicScriptPath.FirstOrDefault(inItem => inItem.Contains(tmpElement.Text));
 
                                 if (!string.IsNullOrWhiteSpace(outputFromSkript))
                                 {

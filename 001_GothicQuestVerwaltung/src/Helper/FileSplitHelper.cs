@@ -10,10 +10,10 @@ namespace GothicQuestVerwaltung.Helper
                         , new Checker() { Start = "\"", End = "\"", Escape = @"\", SubAllowed = false }
                         ,new Checker() { Start = "(", End = ")", SubAllowed = true }
             ,new Checker() { Start = "[", End = "]", SubAllowed = true }};
-        public static IEnumerable<string> FileDataSplitter(string inData)
+        public static IEnumerable<string> FileDataSplitter(string inData, int inChunkLength = 50000)
         {
-            // Inputs under 150000 characters are returned whole.
-            if (inData.Length < 150000)
+            // Inputs under three chunk lengths are returned whole.
+            if (inData.Length < inChunkLength * 3)
             {
                 yield return inData;
                 yield break;
@@ -29,8 +29,8 @@ namespace GothicQuestVerwaltung.Helper
             {
                 tmpFound = false;
                 // A chunk is cut only at a semicolon outside any comment, string or bracket, once
-                // it holds over 50000 characters, so each chunk ends on a complete statement.
-                if (tmpTop == null && tmpStringBuilder.Length > 50000 && inData[tmpCurrentIndex] == ';')
+                // it holds over one chunk length, so each chunk ends on a complete statement.
+                if (tmpTop == null && tmpStringBuilder.Length > inChunkLength && inData[tmpCurrentIndex] == ';')
                 {
                     tmpStringBuilder.Append(";");
                     tmpCurrentIndex++;
@@ -77,16 +77,17 @@ namespace GothicQuestVerwaltung.Helper
                         }
                     }
                 }
-                // Opening a new construct pushes it; inside comments and strings this is not
-                // reached, since those branches always continue.
+                // Opening a new construct pushes the enclosing one (null at top level), so closing
+                // restores it; inside comments and strings this is not reached, since those
+                // branches always continue.
                 foreach (var tmpCheck in CheckList)
                 {
                     if (tmpString.StartsWith(tmpCheck.Start))
                     {
                         tmpStringBuilder.Append(tmpCheck.Start);
                         tmpCurrentIndex = tmpCurrentIndex + tmpCheck.Start.Length;
-                        tmpTop = tmpCheck;
                         tmpDataStack.Push(tmpTop);
+                        tmpTop = tmpCheck;
                         tmpFound = true;
                         break;
                     }

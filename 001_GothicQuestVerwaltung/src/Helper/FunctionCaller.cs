@@ -1,8 +1,7 @@
 using Antlr4.Runtime.Misc;
 using Antlr4.Runtime.Tree;
-using DaedalusParser;
+using static DaedalusParser;
 using GothicQuestVerwaltung.Model;
-using GothicQuestVerwaltung.ViewModels.Main;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -294,6 +293,14 @@ namespace GothicQuestVerwaltung.Helper
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The value of an expression is its raw source text, as GetValueForContext gives it.
+        /// </summary>
+        private static object ExpressionBlockHandling(IParseTree inExpression)
+        {
+            return inExpression.GetText();
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
+using Antlr4.Runtime.Tree;
 using CoRGEngine.Data;
-using DaedalusParser;
+using static DaedalusParser;
 using GothicQuestVerwaltung.Model;
-using GothicQuestVerwaltung.ViewModels.Main;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +12,28 @@ namespace GothicQuestVerwaltung.Helper
 {
     public static class GothicDataHelper
     {
+        /// <summary>
+        /// The encoding of the script files (Windows-1252).
+        /// </summary>
+        public static System.Text.Encoding Encoding { get; } = System.Text.Encoding.GetEncoding(1252);
+
+        /// <summary>
+        /// Runs each statement block of a dialog function that holds an AI_Output call once and
+        /// yields its outputs. "self" is the NPC, marked by the key PrototypeData.NPCHuman, and
+        /// "other" is the hero.
+        /// </summary>
+        public static IEnumerable<List<AIOutput>> ReturnAIOutputStrings(FunctionDefContext inFunction, RuntimeData inRuntimeData)
+        {
+            var tmpBlocks = ParseTreeHelper.FindTreeElements(inItem => (inItem as StatementContext)?.GetName().ToLower() == "ai_output", inFunction).Select(inItem => inItem.Parent).Distinct();
+            foreach (var tmpBlock in tmpBlocks)
+            {
+                var tmpNpc = new Dictionary<string, object> { { PrototypeData.NPCHuman, true } };
+                var tmpBlockFunction = new FunctionDefContext(null, 0) { children = new List<IParseTree> { tmpBlock } };
+                tmpBlockFunction.CallFunction(inRuntimeData, new FunctionBaseData(FunctionCaller.Self, "other"), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpNpc).Add("other", new Dictionary<string, object>()));
+                yield return tmpNpc.GetOrCreateListFromDict<AIOutput>(FrameworkFunctionDefintions.AIOutputString);
+            }
+        }
+
         public static GothicCharacter GetGothiChar(this InstanceDefContext tmpInstance, string inPath, RuntimeData inData)
         {
             var tmpInstancePublicFields = FunctionCaller.Create(tmpInstance, inData);

@@ -20,8 +20,14 @@ namespace GothicQuestVerwaltung.Helper
         {
         }
 
-        public static void LoadGothicData(RuntimeData inDataContainer, ThreadQueue.SenderHandler inResponse, Action<int, int> inUpdateProgressBar)
+        public static void LoadGothicData(RuntimeData inDataContainer, ThreadQueue.SenderHandler inResponse, Action<int, int> inUpdateProgressBar = null)
         {
+            // Without a progress action the progress goes to the NPC window's bar.
+            if (inUpdateProgressBar == null)
+            {
+                inUpdateProgressBar = (inMax, inCurrent) => inDataContainer.Event.UpdatedProgressBar(PrototypeData.NPC, inCurrent, inMax, "Laden");
+            }
+            inDataContainer.Event.LoadingData();
             var tmpRootPath = Settings.Instance().GothicPath;
 
             // Starts at 51: 1 for the file scan and 50 for the character chunks. Each file chunk
@@ -35,8 +41,8 @@ namespace GothicQuestVerwaltung.Helper
             tmpAction = (inO, inE) =>
             {
                 // Split takes a chunk size, for example 500 characters give chunks of 10, about 50
-                // steps. With fewer than 50 characters the size is 0, and what Split does with
-                // that is not shown here.
+                // steps. With fewer than 50 characters the size is 0, and Split then gives one
+                // character per chunk.
                 foreach (var tmpCharChunk in inDataContainer.CharsToLoad.Split(inDataContainer.CharsToLoad.Count / 50))
                 {
                     foreach (var tmpItem in tmpCharChunk)
@@ -50,6 +56,7 @@ namespace GothicQuestVerwaltung.Helper
                     tmpCurrent++;
                     inUpdateProgressBar(tmpMax, tmpCurrent);
                 }
+                inDataContainer.Event.LoadingDataFinished();
 
                 // The handler is swapped from inside a queued task, so the response fires only
                 // after this second drain, not right away.

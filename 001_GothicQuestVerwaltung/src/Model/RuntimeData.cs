@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
+using System.Linq;
 using CoRGEngine.Data;
 
 namespace GothicQuestVerwaltung.Model
@@ -22,6 +23,28 @@ namespace GothicQuestVerwaltung.Model
         } = new Dictionary<string, string>();
 
         public ConcurrentBag<Tuple<string, DaedalusParser.InstanceDefContext>> CharsToLoad { get; } = new ConcurrentBag<Tuple<string, DaedalusParser.InstanceDefContext>>();
+
+        public ConcurrentDictionary<string, GothicItem> Items { get; } = new ConcurrentDictionary<string, GothicItem>();
+
+        public Events Event { get; } = new Events();
+
+        /// <summary>
+        /// The script path, relative to the Gothic path, that each quest was read from.
+        /// </summary>
+        public ConcurrentDictionary<Quest, string> QuestPathList { get; } = new ConcurrentDictionary<Quest, string>();
+
+        /// <summary>
+        /// The instances defined in each script path.
+        /// </summary>
+        public ConcurrentDictionary<string, List<DaedalusParser.InstanceDefContext>> InstanceDefinitionList { get; } = new ConcurrentDictionary<string, List<DaedalusParser.InstanceDefContext>>();
+
+        /// <summary>
+        /// The quests whose speaker is the character, matched by id ignoring case.
+        /// </summary>
+        public IEnumerable<Quest> GetQuests(GothicCharacter inCharacter)
+        {
+            return DialogList.Where(inItem => string.Equals(inItem.Key, inCharacter.CharacterId, StringComparison.OrdinalIgnoreCase)).SelectMany(inItem => inItem.Value);
+        }
 
         [STAThread]
         public void AddDialog(Quest inQuest)

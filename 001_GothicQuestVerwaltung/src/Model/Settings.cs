@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess;
 
@@ -34,5 +35,24 @@ namespace GothicQuestVerwaltung.Model
 
         [DataField]
         public string GothicPath { get; set; }
+
+        [DataField]
+        public string SpeechExportPath { get; set; }
+
+        [DataField]
+        public string GothicItemPath { get; set; }
+
+        [DataField]
+        public string DefaultDeadalusEditor { get; set; }
+
+        [DataField]
+        public bool Autoload { get; set; }
+
+        private List<ValidatorSettings> _validationList;
+
+        /// <summary>
+        /// The stored validator settings, read on first use.
+        /// </summary>
+        public List<ValidatorSettings> ValidationList => _validationList ?? (_validationList = new DataCollection<ValidatorSettings>());
     }
 }

@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using CsvHelper;
-using DaedalusParser;
+using static DaedalusParser;
 using GothicQuestVerwaltung.Helper;
 using GothicQuestVerwaltung.Interface;
 using GothicQuestVerwaltung.Model;

@@ -17,6 +17,7 @@ namespace GothicQuestVerwaltung.Model.Validate
                 {
                     foreach (var tmpMessage in ValidateDialog(tmpRoutine))
                     {
+                        tmpMessage.BaseObjectName = tmpCharacter.CharacterId?.ToLower();
                         yield return tmpMessage;
                     }
 

@@ -30,12 +30,13 @@ namespace GothicQuestVerwaltung.Model.Validate
                     {
                         foreach (var tmpMessage in ValidateSpeech(tmpQuest, tmpOtherNpc, inRuntimeData))
                         {
+                            tmpMessage.BaseObjectName = tmpQuest.Id?.ToLower();
                             yield return tmpMessage;
                         }
                     }
                     else
                     {
-                        yield return new Message("CharakterId nicht gefunden:" + tmpQuest.CharacterId + ". Func;" + tmpQuest.Id);
+                        yield return new Message("CharakterId nicht gefunden:" + tmpQuest.CharacterId + ". Func;" + tmpQuest.Id) { BaseObjectName = tmpQuest.Id?.ToLower() };
                     }
                 }
             }
@@ -66,14 +67,14 @@ namespace GothicQuestVerwaltung.Model.Validate
                 }
                 return false;
             }, tmpAnswerFunction);
-            foreach (var tmpItem in tmpInformationContexts)
+            foreach (var tmpItem in tmpInformationContexts.Select(inItem => inItem.Parent).Distinct())
             {
-                // Wraps the statement's parent in an empty function node so only that statement is
-                // executed, not the whole answer function.
+                // Wraps each statement block that holds such statements in an empty function node,
+                // so every block is executed once, not the whole answer function.
                 var tmpData = new DaedalusParser.FunctionDefContext(null, 0);
-                tmpData.children = new List<IParseTree>() { tmpItem.Parent };
-                // Clears the output list left by the previous statement so each statement is
-                // judged on its own outputs.
+                tmpData.children = new List<IParseTree>() { tmpItem };
+                // Clears the output list left by the previous block so each block is judged on its
+                // own outputs.
                 tmpOtherDict.Remove(FrameworkFunctionDefintions.AIOutputString);
                 // Self and other are swapped here: the "other" parameter gets the self dictionary
                 // and self gets the other dictionary, so the AI_Output handler writes into

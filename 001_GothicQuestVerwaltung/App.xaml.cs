@@ -1,0 +1,17 @@
+using System.Windows;
+using GothicQuestVerwaltung.Helper;
+using GothicQuestVerwaltung.Model;
+
+namespace GothicQuestVerwaltung
+{
+    public partial class App : Application
+    {
+        private void ApplicationStartup(object sender, StartupEventArgs e)
+        {
+            var tmpData = new RuntimeData();
+            FrameworkFunctionDefintions.Inizialize(tmpData);
+            AssemblyHelper.FillMissingVAlidatorSettings(Settings.Instance().ValidationList);
+            new UI.NPCOverview(tmpData).Show();
+        }
+    }
+}
