@@ -97,10 +97,11 @@ namespace DataAccess
     {
         public DataCollection()
         {
+            var tmpFields = DataObject.Fields(typeof(T)).ToList();
             foreach (var tmpRow in DataObject.LoadRows(typeof(T)))
             {
                 var tmpObject = new T { RowId = (string)tmpRow.Attribute("RowId") };
-                foreach (var tmpField in DataObject.Fields(typeof(T)))
+                foreach (var tmpField in tmpFields)
                 {
                     var tmpValue = tmpRow.Element(tmpField.Name);
                     if (tmpValue != null)
