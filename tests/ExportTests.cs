@@ -17,7 +17,9 @@ namespace GothicQuestVerwaltung.Tests
 
             Assert.Contains("<tr><td>Held</td><td>Bäuerin Anna</td><td>dia_bauer_hallo_15_00</td><td>Grüß dich.</td><td class=\"done\"></td></tr>", tmpHtml);
             Assert.Contains("<tr><td>Bäuerin Anna</td><td>Held</td><td>dia_bauer_hallo_17_01</td><td>Was willst du?</td><td class=\"open\"></td></tr>", tmpHtml);
-            Assert.Equal(4, Regex.Matches(tmpHtml, "<tr><td>").Count);
+            // A speaker that is no scope: the hero speaks.
+            Assert.Contains("<tr><td>Held</td><td>Bäuerin Anna</td><td>dia_bauer_hallo_15_04</td><td>Und tschüss.</td><td class=\"done\"></td></tr>", tmpHtml);
+            Assert.Equal(5, Regex.Matches(tmpHtml, "<tr><td>").Count);
         }
 
         [Fact]
@@ -34,6 +36,15 @@ namespace GothicQuestVerwaltung.Tests
             Assert.Equal(tmpOld.Substring(0, tmpStart) + tmpItem.ToString() + tmpOld.Substring(tmpOld.IndexOf("};", tmpStart) + 2),
                 File.ReadAllText(Path.Combine(ScriptFolder.Root, "Items", "IT_Misc.d"), GothicDataHelper.Encoding));
             Assert.Equal("Zweite neu", tmpData.Items["ItMi_Zweite"].Name);
+
+            // A header written without a space before the parenthesis.
+            var tmpThird = tmpData.Items["ItMi_Dritte"].Clone();
+            tmpThird.Name = "Dritte neu";
+            ExportHelper.AddReplaceInstance(tmpData, tmpThird.Id, tmpThird.ToString());
+
+            var tmpFile = File.ReadAllText(Path.Combine(ScriptFolder.Root, "Items", "IT_Misc.d"), GothicDataHelper.Encoding);
+            Assert.EndsWith(tmpThird.ToString(), tmpFile);
+            Assert.DoesNotContain("ItMi_Dritte(", tmpFile);
 
             var tmpNew = tmpData.Items["ItMi_Gold"].Clone();
             tmpNew.Id = "ItMi_Neu";

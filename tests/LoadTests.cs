@@ -1,5 +1,10 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using CoRGEngine.Data;
 using GothicQuestVerwaltung.Helper;
+using GothicQuestVerwaltung.Model;
 using Xunit;
 
 namespace GothicQuestVerwaltung.Tests
@@ -43,9 +48,37 @@ namespace GothicQuestVerwaltung.Tests
         }
 
         [Fact]
+        public void DialogsAddedFromSeveralThreadsAtOnceAreAllKept()
+        {
+            for (int tmpRound = 0; tmpRound < 20; tmpRound++)
+            {
+                var tmpData = new RuntimeData();
+
+                Parallel.For(0, 2000, inIndex => tmpData.AddDialog(new Quest { Id = "DIA_" + inIndex, CharacterId = "BAU_900_Bauer" }));
+
+                Assert.Equal(2000, tmpData.GetQuests(new GothicCharacter { CharacterId = "BAU_900_Bauer" }).Distinct().Count());
+            }
+        }
+
+        [Fact]
+        public void ReadingAheadStopsCleanlyWhenTheCallerLeavesEarly()
+        {
+            var tmpPath = ScriptFolder.Data.FileList["it_misc.d"];
+            var tmpRead = new List<byte[]>();
+
+            foreach (var tmpBytes in new FilePreloadEnumerator(Enumerable.Repeat(tmpPath, 20).ToList(), 5))
+            {
+                tmpRead.Add(tmpBytes);
+                break;
+            }
+
+            Assert.Equal(File.ReadAllBytes(Path.Combine(ScriptFolder.Root, "Items", "IT_Misc.d")), Assert.Single(tmpRead));
+        }
+
+        [Fact]
         public void TheSplitterCutsOnlyAtTopLevelSemicolons()
         {
-            var tmpBlock = "instance A (C_Item) { name = \"a;}\"; /* b; */ text[0] = \"(\"; // c;}\n value = 1; };\n";
+            var tmpBlock = "instance A (C_Item) { name = \"a;}\\\"x\"; /* b; */ text[0] = \"(\"; // c;}\n value = 1; };\n";
             var tmpText = string.Concat(Enumerable.Repeat(tmpBlock, 4));
 
             var tmpChunks = FileSplitHelper.FileDataSplitter(tmpText, 5).ToList();

@@ -86,6 +86,7 @@ func void DIA_Bauer_Hallo_Info ()
     {
         B_Say (self, other, ""$NOTNOW"");
     };
+    AI_Output (hero, self, ""DIA_Bauer_Hallo_15_04""); //Und tschüss.
     AI_StopProcessInfos (self);
 };
 instance DIA_Fremder_Hallo (C_INFO)
@@ -116,11 +117,12 @@ INSTANCE ItMi_Zweite (C_ITEM)
 {
     name = ""Zweite""; mainflag = ITEM_KAT_NONE; value = 3; /* Preis; alt */
 };
-INSTANCE ItMi_Dritte (C_ITEM)
+INSTANCE ItMi_Dritte(C_ITEM)
 {
     name = ""Dritte""; mainflag = ITEM_KAT_NONE; value = 4;
 };",
             [@"Sound/Speech/DIA_Bauer_Hallo_15_00.wav"] = "RIFF",
+            [@"Sound/Speech/DIA_Bauer_Hallo_15_04.wav"] = "RIFF",
         };
 
         private static RuntimeData Load()

@@ -62,5 +62,39 @@ namespace GothicQuestVerwaltung.Tests
             Assert.Equal(6, tmpCountAtCall);
             Assert.Equal(1, tmpCalls);
         }
+
+        [Fact]
+        public void GroupsAddedWhileOthersFinishAreEachReportedOnce()
+        {
+            var tmpQueue = new ThreadQueue(3);
+            var tmpCalls = 0;
+            for (int tmpGroup = 0; tmpGroup < 50000; tmpGroup++)
+            {
+                var tmpId = tmpGroup;
+                Action<object, EventArgs> tmpFinished = (inSender, inArgs) => { if (tmpId >= 0) Interlocked.Increment(ref tmpCalls); };
+                tmpQueue.AddTask(new GroupTask { AllTasksFinishedEvent = tmpFinished, Work = () => { } });
+            }
+
+            var tmpWait = DateTime.Now;
+            while (Volatile.Read(ref tmpCalls) < 50000 && DateTime.Now - tmpWait < TimeSpan.FromSeconds(20))
+                Thread.Sleep(10);
+            Thread.Sleep(100);
+            Assert.Equal(50000, tmpCalls);
+        }
+
+        [Fact]
+        public void AFailingTaskEndsOnlyItselfAndItsGroupStillFinishes()
+        {
+            var tmpQueue = new ThreadQueue(2);
+            var tmpCount = 0;
+            var tmpDone = new ManualResetEventSlim();
+            Action<object, EventArgs> tmpFinished = (inSender, inArgs) => tmpDone.Set();
+
+            tmpQueue.AddTask(new GroupTask { AllTasksFinishedEvent = tmpFinished, Work = () => { Thread.Sleep(50); throw new InvalidOperationException("Fehler"); } });
+            tmpQueue.AddTask(new GroupTask { AllTasksFinishedEvent = tmpFinished, Work = () => Interlocked.Increment(ref tmpCount) });
+
+            Assert.True(tmpDone.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(1, tmpCount);
+        }
     }
 }

@@ -91,7 +91,7 @@ namespace TQ
 					{
 						if (!ThreadState[i])
                         {
-							// Interrupt breaks the long Sleep in run, so an idle worker picks the
+							// Interrupt breaks the idle Sleep in run, so an idle worker picks the
 							// new task up at once.
 							threads[i].Interrupt();
 							ThreadState[i] = true;
@@ -125,6 +125,10 @@ namespace TQ
 					{
 						lock(ThreadState)
 						{
+							// A task added since the dequeue above is taken now; a later one finds
+							// this slot idle in _taskAdded and interrupts the wait below.
+							if (!TaskQueue.IsEmpty)
+								continue;
 							// Runs before this thread marks itself idle, so exactly one busy slot
 							// means this is the last worker and the queue is drained.
 							if(allAsleep())
@@ -134,9 +138,9 @@ namespace TQ
 							ThreadState[id] = false;
 							AliveCount--;
 						}
-						// Idle wait; a ThreadInterruptedException from _taskAdded ends it early
-						// and is swallowed below.
-						System.Threading.Thread.Sleep(100000);
+						// Idle wait until _taskAdded interrupts it; the ThreadInterruptedException
+						// is swallowed below.
+						System.Threading.Thread.Sleep(Timeout.Infinite);
 					}
 					catch(Exception ex)
 					{
@@ -150,11 +154,20 @@ namespace TQ
 				}
 				else
 				{
-					task.Run();
+					try
+					{
+						task.Run();
+					}
+					catch (Exception ex)
+					{
+						// A failing task ends only itself; the worker and the task's group go on.
+					}
 					Action<object, EventArgs> allFinishedEvent = (task as IThreadQueueAllTasksFinishedEvent)?.AllTasksFinishedEvent;
 					if (allFinishedEvent!=null)
 					{
-						lock (TasksForDelegate)
+						bool groupFinished = false;
+						// The same lock as AddTask, which adds to the groups.
+						lock (_locker)
 						{
 							if (TasksForDelegate.TryGetValue(allFinishedEvent, out List<IThreadQueueTask> list))
 							{
@@ -165,10 +178,14 @@ namespace TQ
 								if (list.Count == 0)
 								{
 									TasksForDelegate.Remove(allFinishedEvent);
-									allFinishedEvent(task, new EventArgs());
+									groupFinished = true;
 								}
 							}
 						}
+						// Called outside the lock, so the delegate may add tasks or wait for
+						// another thread that does.
+						if (groupFinished)
+							allFinishedEvent(task, new EventArgs());
 					}
 				}
 			}

@@ -75,9 +75,9 @@ namespace GothicQuestVerwaltung.Formulare
             PathInput.Text = Settings.Instance().GothicPath;
             if (string.IsNullOrEmpty(PathInput.Text))
             {
-                // Falls back to the registry only when no path was saved; the result may be null
-                // if the key is absent.
-                PathInput.Text = GetPathForExe("Gothic2.exe");
+                // Falls back to the registry only when no path was saved, taking the folder of the
+                // exe found there; the result may be null if the key is absent.
+                PathInput.Text = System.IO.Path.GetDirectoryName(GetPathForExe("Gothic2.exe"));
             }
         }
 

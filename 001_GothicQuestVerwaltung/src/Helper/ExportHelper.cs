@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Text.RegularExpressions;
 using GothicQuestVerwaltung.Model;
 using CoRGEngine.Data;
 
@@ -69,8 +70,9 @@ namespace GothicQuestVerwaltung.Helper
                                 Output.Append("<tr>");
                                 Output.Append("<td>");
                                 // If From holds the NPCHuman key, the character speaks and the
-                                // hero listens; otherwise the hero speaks.
-                                if (!tmpElement.From.ContainsKey(PrototypeData.NPCHuman))
+                                // hero listens; otherwise, or without a known speaker, the hero
+                                // speaks.
+                                if (tmpElement.From?.ContainsKey(PrototypeData.NPCHuman) != true)
                                 {
                                     Output.Append("Held");
                                 }
@@ -83,7 +85,7 @@ namespace GothicQuestVerwaltung.Helper
                                 Output.Append("<td>");
                                 // The listener column is always the opposite of the speaker
                                 // column.
-                                if (tmpElement.From.ContainsKey(PrototypeData.NPCHuman))
+                                if (tmpElement.From?.ContainsKey(PrototypeData.NPCHuman) == true)
                                 {
                                     Output.Append("Held");
                                 }
@@ -179,8 +181,10 @@ namespace GothicQuestVerwaltung.Helper
 
                 var tmpFile = FileHelper.LoadTextFile(filePath);
 
-                // The old definition is found by its "INSTANCE name (" header, ignoring case.
-                var tmpOldInstancerPos = tmpFile.IndexOf("INSTANCE " + inName + " (", StringComparison.CurrentCultureIgnoreCase);
+                // The old definition is found by its "INSTANCE name (" header, ignoring case and
+                // spacing.
+                var tmpOldInstance = Regex.Match(tmpFile, @"INSTANCE\s+" + Regex.Escape(inName) + @"\s*\(", RegexOptions.IgnoreCase);
+                var tmpOldInstancerPos = tmpOldInstance.Success ? tmpOldInstance.Index : -1;
 
                 // The length of the first chunk from the splitter decides how much of the old
                 // definition is replaced.

@@ -41,11 +41,11 @@ namespace GothicQuestVerwaltung.Helper
                 string tmpString = inData[tmpCurrentIndex].ToString() + inData[tmpCurrentIndex + 1].ToString();
                 if (tmpTop != null)
                 {
-                    // An escape in a string copies the closing quote and the character after the
-                    // backslash, so an escaped quote does not close the string.
+                    // An escape in a string copies the backslash and the character after it, so an
+                    // escaped quote does not close the string.
                     if (tmpTop.Escape != null && tmpString.StartsWith(tmpTop.Escape))
                     {
-                        tmpStringBuilder.Append(tmpTop.End);
+                        tmpStringBuilder.Append(tmpTop.Escape);
                         // Skips the backslash and the escaped character together.
                         tmpCurrentIndex += tmpTop.End.Length + 1;
                         tmpStringBuilder.Append(inData[tmpCurrentIndex - 1]);

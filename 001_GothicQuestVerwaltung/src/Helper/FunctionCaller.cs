@@ -124,9 +124,12 @@ namespace GothicQuestVerwaltung.Helper
 
                             if (tmpConditionMeet)
                             {
-                                // A nested return value is dropped here, so a return inside an if
-                                // body does not end the enclosing function.
-                                RunCodeBlock(tmpIfCondition.statementBlock(), inRuntimeData, inVarDictionary, inTypeDict);
+                                // A value returned inside the if body ends the enclosing function.
+                                var tmpBranchReturn = RunCodeBlock(tmpIfCondition.statementBlock(), inRuntimeData, inVarDictionary, inTypeDict, inFunctionBaseData);
+                                if (tmpBranchReturn != null)
+                                {
+                                    return tmpBranchReturn;
+                                }
                             }
                         }
                         else if (tmpIfElement is ElseIfBlockContext tmpElseIfBlock)
@@ -230,11 +233,14 @@ namespace GothicQuestVerwaltung.Helper
                             // Variable as full function call ?
                             if (tmpExpressionBlock is FuncCallValueContext tmpFunctionCall)
                             {
-                                FuncCallContextResolver(inRuntimeData, inVarDictionary, tmpExpressionBlock, inFunctionBaseData);
+                                tmpRightSide = FuncCallContextResolver(inRuntimeData, inVarDictionary, tmpExpressionBlock, inFunctionBaseData);
                             }
-                            // An assignment from a call only runs the call. The left side is never
-                            // written, so calls act through side effects on the scopes.
-                            continue;
+                            // A call that returns no value, such as a core function, only acts
+                            // through side effects on the scopes and leaves the left side as it is.
+                            if (tmpRightSide == null)
+                            {
+                                continue;
+                            }
                         }
                         else if (tmpAssignment.expressionBlock() != null)
                         {
@@ -305,18 +311,17 @@ namespace GothicQuestVerwaltung.Helper
 
         /// <summary>
         /// A name that matches a scope resolves to that scope's "" entry. This is where literal
-        /// arguments are wrapped, see FuncCallContextResolver. Otherwise the source text itself is
-        /// the value.
+        /// arguments are wrapped, see FuncCallContextResolver. Otherwise, and for a scope without
+        /// that entry such as an NPC, the source text itself is the value.
         /// </summary>
         private static object GetActialValueForExpression(Dictionary<string, Dictionary<string, object>> inVarDictionary, ExpressionContext tmpExpr)
         {
             object tmpLeftExpr;
             var tmpVarname = tmpExpr.GetText();
 
-            if (inVarDictionary.ContainsKey(tmpVarname))
+            if (inVarDictionary.ContainsKey(tmpVarname) && inVarDictionary[tmpVarname].TryGetValue("", out tmpLeftExpr))
             {
                 // Var value
-                tmpLeftExpr = inVarDictionary[tmpVarname][""];
             }
             else
             {
@@ -355,7 +360,9 @@ namespace GothicQuestVerwaltung.Helper
                 else if (inRuntimeData.NPCs.TryGetValue(tmpArgumentName?.ToUpper(), out var outValue))
                 {
                     // Gothic Character 
-                    tmpParam.Add(tmpArgumentName, Create(outValue._instance, inRuntimeData));
+                    var tmpNpcProp = Create(outValue._instance, inRuntimeData);
+                    tmpParam.Add(tmpArgumentName, tmpNpcProp);
+                    tmpvars.Add(tmpNpcProp);
                 }
                 else
                 {

@@ -81,9 +81,8 @@ namespace GothicQuestVerwaltung.Helper
                             var tmpLoader = new LoadDeadalusFile(inDataContainer, tmpFileName);
                             tmpLoader.Run();
                         }
-                        // The counter is raised from up to 3 worker threads without
-                        // synchronization.
-                        inUpdateProgressBar(tmpMax, ++tmpCurrent);
+                        // The counter is raised from up to 3 worker threads, so atomically.
+                        inUpdateProgressBar(tmpMax, System.Threading.Interlocked.Increment(ref tmpCurrent));
                     });
                 }
             });

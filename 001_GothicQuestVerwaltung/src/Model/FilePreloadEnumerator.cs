@@ -75,6 +75,7 @@ namespace GothicQuestVerwaltung.Model
     {
       Dispose();
       _currentPos = -1;
+      FillQueue();
     }
 
     public void Dispose()
@@ -82,7 +83,9 @@ namespace GothicQuestVerwaltung.Model
       while (_queue.Count > 0)
       {
         _queue.TryDequeue(out var tmpResult);
-        tmpResult.Dispose();
+        // A read still running can't be disposed; it ends on its own.
+        if (tmpResult.IsCompleted)
+          tmpResult.Dispose();
       }
     }
 

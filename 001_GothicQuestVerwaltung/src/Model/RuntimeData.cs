@@ -55,14 +55,15 @@ namespace GothicQuestVerwaltung.Model
             if (!DialogList.TryGetValue(inQuest.CharacterId ?? "ALL", out list))
             {
                 list = new List<Quest>();
-                // If another thread adds the key first, TryAdd fails and this quest goes into a
-                // list that is not stored.
-                DialogList.TryAdd(inQuest.CharacterId ?? "ALL", list);
+                // If another thread adds the key first, its list is taken instead of this one.
+                list = DialogList.GetOrAdd(inQuest.CharacterId ?? "ALL", list);
             }
 
-            // List<Quest> is not thread-safe, so concurrent adds to the same character's list are
-            // not synchronized here.
-            list.Add(inQuest);
+            // List<Quest> is not thread-safe, so adds to the same character's list are locked.
+            lock (list)
+            {
+                list.Add(inQuest);
+            }
         }
 
         public void AddFunction(string inIdentifierName, DaedalusParser.FunctionDefContext inFunction, string inFileName)

@@ -203,6 +203,8 @@ namespace GothicQuestVerwaltung.UI
             _item.Inv_roty = TbxInv_roty.Text;
             _item.Inv_rotz = TbxInv_rotz.Text;
             //Item
+            _item.Text[0] = TbxText0.Text;
+            _item.Count[0] = TbxCount0.Text;
             _item.Text[1] = TbxText1.Text;
             _item.Count[1] = TbxCount1.Text;
             _item.Text[2] = TbxText2.Text;
@@ -213,6 +215,12 @@ namespace GothicQuestVerwaltung.UI
             _item.Count[4] = TbxCount4.Text;
             _item.Text[5] = TbxText5.Text;
             _item.Count[5] = TbxCount5.Text;
+            //Protection
+            _item.Protection["prot_edge"] = TbxProtection1.Text;
+            _item.Protection["prot_blunt"] = TbxProtection2.Text;
+            _item.Protection["prot_point"] = TbxProtection3.Text;
+            _item.Protection["prot_fire"] = TbxProtection4.Text;
+            _item.Protection["prot_magic"] = TbxProtection5.Text;
         }
     }
 }

@@ -424,6 +424,12 @@ namespace GothicQuestVerwaltung.UI
             object tmpParameter = (sender as MenuItem).CommandParameter;
             KeyValuePair<string, GothicCharacter> tmpCharacter = RuntimeData.NPCs.FirstOrDefault(inItem => inItem.Key.Contains(tmpParameter?.ToString().ToUpper()));
 
+            if (tmpCharacter.Value == null)
+            {
+                MessageBox.Show("Bitte zuerst einen Character auswählen");
+                return;
+            }
+
             // The path stays empty when no definition file declares the character.
             string tmpPath = "";
             foreach (KeyValuePair<string, List<InstanceDefContext>> tmpPair in RuntimeData.InstanceDefinitionList)

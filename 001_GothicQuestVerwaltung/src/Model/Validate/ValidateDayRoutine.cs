@@ -59,6 +59,11 @@ namespace GothicQuestVerwaltung.Model.Validate
                 }
                 tmpCurrent = tmpNext;
                 tmpOtherList.Remove(tmpNext);
+                // Back at the first part the day is closed; what is left is surplus.
+                if (tmpNext == inDayRoutine[0])
+                {
+                    break;
+                }
             }
             if (tmpOtherList.Count > 0)
             {

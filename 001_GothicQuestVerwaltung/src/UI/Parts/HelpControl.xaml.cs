@@ -79,7 +79,12 @@ namespace GothicQuestVerwaltung.UI.Parts
     {
       var tmpPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "FAQ", HelpLink);
       var tmpUrl  = "file://" + tmpPath;
-      Process.Start(GetDefaultBrowserPath(), "\"" + tmpUrl + "\"");
+      var tmpBrowserPath = GetDefaultBrowserPath();
+      // Without a stored browser choice the system opens the page with its own default.
+      if (tmpBrowserPath == null)
+        Process.Start(tmpUrl);
+      else
+        Process.Start(tmpBrowserPath, "\"" + tmpUrl + "\"");
 
       var tmpWindow = Window.GetWindow(this) as IHasRuntimeData;
       tmpWindow.RuntimeData.Event.HelpChanged(false);

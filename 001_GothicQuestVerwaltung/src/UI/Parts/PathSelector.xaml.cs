@@ -94,7 +94,7 @@ namespace GothicQuestVerwaltung.UI.Parts
       {
         var tmpFolderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog {SelectedPath = Path};
         if (tmpFolderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-          Path = tmpFolderBrowserDialog.SelectedPath;
+          PathText.Text = tmpFolderBrowserDialog.SelectedPath;
       }
       else
       {
@@ -105,8 +105,10 @@ namespace GothicQuestVerwaltung.UI.Parts
                           InitialDirectory = System.IO.Path.GetDirectoryName(Path)
                         };
         if (tmpDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) 
-          Path = tmpDialog.FileName;
+          PathText.Text = tmpDialog.FileName;
       }
+      // A chosen path is reported and saved like a typed one.
+      PathUpdated();
     }
 
     /// <summary>
@@ -140,15 +142,16 @@ namespace GothicQuestVerwaltung.UI.Parts
         {
           if (Directory.Exists(tmpPath))
           {
-            Path = tmpPath;
+            PathText.Text = tmpPath;
             e.Handled = true;
           }
         }
         else if (File.Exists(tmpPath))
         {
-          Path = tmpPath;
+          PathText.Text = tmpPath;
           e.Handled = true;
         }
+        PathUpdated();
       }
     }
   }
