@@ -68,18 +68,25 @@ namespace GothicQuestVerwaltung.Tests
         {
             var tmpQueue = new ThreadQueue(3);
             var tmpCalls = 0;
+            var tmpReported = new int[50000];
+            var tmpDone = new ManualResetEventSlim();
             for (int tmpGroup = 0; tmpGroup < 50000; tmpGroup++)
             {
+                // Capturing its own id gives each task a delegate of its own, so a group of its own.
                 var tmpId = tmpGroup;
-                Action<object, EventArgs> tmpFinished = (inSender, inArgs) => { if (tmpId >= 0) Interlocked.Increment(ref tmpCalls); };
+                Action<object, EventArgs> tmpFinished = (inSender, inArgs) =>
+                {
+                    Interlocked.Increment(ref tmpReported[tmpId]);
+                    if (Interlocked.Increment(ref tmpCalls) == 50000)
+                        tmpDone.Set();
+                };
                 tmpQueue.AddTask(new GroupTask { AllTasksFinishedEvent = tmpFinished, Work = () => { } });
             }
 
-            var tmpWait = DateTime.Now;
-            while (Volatile.Read(ref tmpCalls) < 50000 && DateTime.Now - tmpWait < TimeSpan.FromSeconds(20))
-                Thread.Sleep(10);
+            tmpDone.Wait(TimeSpan.FromSeconds(20));
             Thread.Sleep(100);
             Assert.Equal(50000, tmpCalls);
+            Assert.All(tmpReported, inCount => Assert.Equal(1, inCount));
         }
 
         [Fact]

@@ -54,9 +54,8 @@ namespace GothicQuestVerwaltung.Model
             // must use the same fallback.
             if (!DialogList.TryGetValue(inQuest.CharacterId ?? "ALL", out list))
             {
-                list = new List<Quest>();
-                // If another thread adds the key first, its list is taken instead of this one.
-                list = DialogList.GetOrAdd(inQuest.CharacterId ?? "ALL", list);
+                // If another thread adds the key first, its list is taken instead of a new one.
+                list = DialogList.GetOrAdd(inQuest.CharacterId ?? "ALL", new List<Quest>());
             }
 
             // List<Quest> is not thread-safe, so adds to the same character's list are locked.
