@@ -9,8 +9,8 @@ namespace GothicQuestVerwaltung
         private void ApplicationStartup(object sender, StartupEventArgs e)
         {
             var tmpData = new RuntimeData();
-            FrameworkFunctionDefintions.Inizialize(tmpData);
-            AssemblyHelper.FillMissingVAlidatorSettings(Settings.Instance().ValidationList);
+            FrameworkFunctionDefinitions.Initialize(tmpData);
+            AssemblyHelper.FillMissingValidatorSettings(Settings.Instance().ValidationList);
             new UI.NPCOverview(tmpData).Show();
         }
     }

@@ -11,8 +11,8 @@ namespace GothicQuestVerwaltung.Tests
         private static RuntimeData Parse(string inScript)
         {
             var tmpData = new RuntimeData();
-            FrameworkFunctionDefintions.Inizialize(tmpData);
-            new LoadDeadalusFile(tmpData, "Test.d") { StringToParse = inScript }.Run();
+            FrameworkFunctionDefinitions.Initialize(tmpData);
+            new LoadDaedalusFile(tmpData, "Test.d") { StringToParse = inScript }.Run();
             return tmpData;
         }
 
@@ -73,7 +73,7 @@ func void F_Call (var int x, var C_NPC slf)
                 new FunctionParameterSettings().Add(FunctionCaller.Self, tmpSelf).Add("x", Value("1")).Add("slf", new Dictionary<string, object>()));
 
             Assert.Equal(new[] { "08:00-22:00 ZS_Test \"WP_TEST\"", "22:00-08:00 ZS_Npc \"WP_NPC\"" },
-                tmpSelf.GetOrCreateListFromDict<DayRoutinePart>(FrameworkFunctionDefintions.DailyRoutineFixString).Select(inPart => inPart.Start + "-" + inPart.End + " " + inPart.FunctionName + " " + inPart.Location));
+                tmpSelf.GetOrCreateListFromDict<DayRoutinePart>(FrameworkFunctionDefinitions.DailyRoutineFixString).Select(inPart => inPart.Start + "-" + inPart.End + " " + inPart.FunctionName + " " + inPart.Location));
             Assert.Equal("2", tmpSelf["zwei"]);
         }
     }

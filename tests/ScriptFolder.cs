@@ -137,7 +137,7 @@ INSTANCE ItMi_Dritte(C_ITEM)
             Settings.Instance().GothicItemPath = Directory.CreateDirectory(Path.Combine(Root, "Neu")).FullName;
 
             var tmpData = new RuntimeData();
-            FrameworkFunctionDefintions.Inizialize(tmpData);
+            FrameworkFunctionDefinitions.Initialize(tmpData);
             tmpData.Event.DataLoading += () => LoadingStarted = true;
             tmpData.Event.DataLoaded += () => LoadingFinished = true;
             tmpData.Event.ProgressBarUpdated += (inId, inCurrent, inMax, inText) =>

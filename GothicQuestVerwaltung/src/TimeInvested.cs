@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace GothicQuestVerwaltung
 {
-    internal class TImeInvested
+    internal class TimeInvested
     {
         /// <summary>
         /// Returns a new list on every call, so callers may change it without affecting later

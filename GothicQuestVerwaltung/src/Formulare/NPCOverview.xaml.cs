@@ -35,7 +35,7 @@ namespace GothicQuestVerwaltung.Formulare
         {
             // Runs before the list is bound so the path box already holds the saved or registry
             // path.
-            InizialiseData();
+            InitializeData();
 
             // The source is a lazy projection over the NPC dictionary, so Refresh re-enumerates it
             // and picks up entries added by a later load.
@@ -70,7 +70,7 @@ namespace GothicQuestVerwaltung.Formulare
             CollectionViewSource.GetDefaultView(lvUsers.ItemsSource).Refresh();
         }
 
-        public void InizialiseData()
+        public void InitializeData()
         {
             PathInput.Text = Settings.Instance().GothicPath;
             if (string.IsNullOrEmpty(PathInput.Text))
@@ -106,14 +106,14 @@ namespace GothicQuestVerwaltung.Formulare
             Settings.Instance().Save();
         }
 
-        private void LoadData_CLicked(object sender, EventArgs e)
+        private void LoadData_Clicked(object sender, EventArgs e)
         {
             // Saves the current path box first so the loader reads the path the user just typed
             // from settings.
             ProgrammEnded(null, null);
             RuntimeData.Clear();
             // Reloads the path from settings, which now holds the value saved on the line above.
-            InizialiseData();
+            InitializeData();
             
             // Loading reports back through callbacks that may run off the UI thread, hence the
             // Dispatcher calls in both.
@@ -169,7 +169,7 @@ namespace GothicQuestVerwaltung.Formulare
             }
         }
 
-        private void Validation_CLicked(object sender, RoutedEventArgs e)
+        private void Validation_Clicked(object sender, RoutedEventArgs e)
         {
             // Filled only by the background task; bound to the view after both validators finish.
             List<Message> tmpList = new List<Message>();

@@ -26,7 +26,7 @@ namespace GothicQuestVerwaltung.Helper
         /// Adds and saves an active settings entry for every IValidateData class that has none yet,
         /// so new validators are switched on by default.
         /// </summary>
-        public static void FillMissingVAlidatorSettings(List<ValidatorSettings> inValidatorSettings)
+        public static void FillMissingValidatorSettings(List<ValidatorSettings> inValidatorSettings)
         {
             var tmpall = GetAllTypes(typeof(IValidateData));
 

@@ -212,7 +212,7 @@ namespace GothicQuestVerwaltung.Helper
 
             // Only the new instance text is parsed into the runtime data, under the file path it
             // was written to.
-            var tmpLoader = new LoadDeadalusFile(inData, filePath);
+            var tmpLoader = new LoadDaedalusFile(inData, filePath);
 
             tmpLoader.StringToParse = inInstanceText;
 

@@ -47,7 +47,7 @@ namespace GothicQuestVerwaltung.Helper
         /// Starts the configured editor with the file; a relative path is resolved against the
         /// game folder.
         /// </summary>
-        public static void OpenDedalusFileInEditor(string inPath)
+        public static void OpenDaedalusFileInEditor(string inPath)
         {
             if (inPath != null)
             {

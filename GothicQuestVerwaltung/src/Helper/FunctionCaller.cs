@@ -39,7 +39,7 @@ namespace GothicQuestVerwaltung.Helper
         {
             var tmpVarDictionary = new Dictionary<string, Dictionary<string, object>>();
             var tmpTypeDict = new Dictionary<string, string>();
-            var tmpParams = DeadalusParserHelper.ParameterList(inFunction);
+            var tmpParams = DaedalusParserHelper.ParameterList(inFunction);
             var tmpCounter = 0;
             foreach (var tmpParam in tmpParams.parameterDecl())
             {
@@ -66,7 +66,7 @@ namespace GothicQuestVerwaltung.Helper
                     }
                 }
             }
-            var tmpStatement = DeadalusParserHelper.StatementBlock(inFunction);
+            var tmpStatement = DaedalusParserHelper.StatementBlock(inFunction);
             var tmpTypes = inFunction.typeReference();
             return RunCodeBlock(tmpStatement, inRuntimeData, tmpVarDictionary, tmpTypeDict, inAdditionalParams);
 
@@ -109,8 +109,8 @@ namespace GothicQuestVerwaltung.Helper
                                 {
                                     var tmpCompareTwoSides = tmpEqExpression.expression();
                                     //Always only two elements
-                                    var tmpLeftExpr = GetActialValueForExpression(inVarDictionary, tmpCompareTwoSides[0]);
-                                    var tmpRightExpr = GetActialValueForExpression(inVarDictionary, tmpCompareTwoSides[1]);
+                                    var tmpLeftExpr = GetActualValueForExpression(inVarDictionary, tmpCompareTwoSides[0]);
+                                    var tmpRightExpr = GetActualValueForExpression(inVarDictionary, tmpCompareTwoSides[1]);
                                     var tmpOperator = tmpEqExpression.eqOperator();
                                     // Values are compared as strings, so 1 and "1" match, and two
                                     // nulls also match.
@@ -314,7 +314,7 @@ namespace GothicQuestVerwaltung.Helper
         /// arguments are wrapped, see FuncCallContextResolver. Otherwise, and for a scope without
         /// that entry such as an NPC, the source text itself is the value.
         /// </summary>
-        private static object GetActialValueForExpression(Dictionary<string, Dictionary<string, object>> inVarDictionary, ExpressionContext tmpExpr)
+        private static object GetActualValueForExpression(Dictionary<string, Dictionary<string, object>> inVarDictionary, ExpressionContext tmpExpr)
         {
             object tmpLeftExpr;
             var tmpVarname = tmpExpr.GetText();

@@ -20,12 +20,12 @@ namespace GothicQuestVerwaltung.Helper
                     // expected to record the parts under DailyRoutineFixString in that same
                     // dictionary.
                     var x = FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
-                    if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefintions.DailyRoutineFixString))
+                    if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefinitions.DailyRoutineFixString))
                     {
                         var tmpResult = new FullDayRoutine { FunctionName = tmpFunctionName?.ToString() };
                         // AddRange throws if the stored value is not a List<DayRoutinePart>,
                         // because the cast then gives null.
-                        tmpResult.Routine.AddRange(tmpInstancePublicFields[FrameworkFunctionDefintions.DailyRoutineFixString] as List<DayRoutinePart>);
+                        tmpResult.Routine.AddRange(tmpInstancePublicFields[FrameworkFunctionDefinitions.DailyRoutineFixString] as List<DayRoutinePart>);
                         return tmpResult;
                     }
                 }
@@ -60,13 +60,13 @@ namespace GothicQuestVerwaltung.Helper
                     }
 
                     var x = FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
-                    if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefintions.DailyRoutineFixString))
+                    if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefinitions.DailyRoutineFixString))
                     {
                         var tmpResultObject = new FullDayRoutine { FunctionName = tmpName };
-                        tmpResultObject.Routine.AddRange(tmpInstancePublicFields[FrameworkFunctionDefintions.DailyRoutineFixString] as List<DayRoutinePart>);
+                        tmpResultObject.Routine.AddRange(tmpInstancePublicFields[FrameworkFunctionDefinitions.DailyRoutineFixString] as List<DayRoutinePart>);
                         tmpReturn.Add(tmpResultObject);
                         // Cut off Members afterwards
-                        tmpInstancePublicFields.Remove(FrameworkFunctionDefintions.DailyRoutineFixString);
+                        tmpInstancePublicFields.Remove(FrameworkFunctionDefinitions.DailyRoutineFixString);
                     }
                 }
             }

@@ -30,11 +30,11 @@ namespace GothicQuestVerwaltung.Helper
                 var tmpNpc = new Dictionary<string, object> { { PrototypeData.NPCHuman, true } };
                 var tmpBlockFunction = new FunctionDefContext(null, 0) { children = new List<IParseTree> { tmpBlock } };
                 tmpBlockFunction.CallFunction(inRuntimeData, new FunctionBaseData(FunctionCaller.Self, "other"), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpNpc).Add("other", new Dictionary<string, object>()));
-                yield return tmpNpc.GetOrCreateListFromDict<AIOutput>(FrameworkFunctionDefintions.AIOutputString);
+                yield return tmpNpc.GetOrCreateListFromDict<AIOutput>(FrameworkFunctionDefinitions.AIOutputString);
             }
         }
 
-        public static GothicCharacter GetGothiChar(this InstanceDefContext tmpInstance, string inPath, RuntimeData inData)
+        public static GothicCharacter GetGothicChar(this InstanceDefContext tmpInstance, string inPath, RuntimeData inData)
         {
             var tmpInstancePublicFields = FunctionCaller.Create(tmpInstance, inData);
 

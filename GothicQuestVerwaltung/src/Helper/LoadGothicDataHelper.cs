@@ -47,7 +47,7 @@ namespace GothicQuestVerwaltung.Helper
                 {
                     foreach (var tmpItem in tmpCharChunk)
                     {
-                        var tmpChar = tmpItem.Item2.GetGothiChar(tmpItem.Item1, inDataContainer);
+                        var tmpChar = tmpItem.Item2.GetGothicChar(tmpItem.Item1, inDataContainer);
                         tmpChar._instance = tmpItem.Item2;
                         inDataContainer.NPCs.TryAdd(tmpChar.CharacterId?.ToUpper(), tmpChar);
                     }
@@ -71,14 +71,14 @@ namespace GothicQuestVerwaltung.Helper
             {
                 inUpdateProgressBar(tmpMax, 1);
 
-                foreach (var tmpInputFileList in ReturnDeadalusFiles(FileHelper.GetAllRelativeFilePaths(tmpRootPath), inDataContainer).Split(50))
+                foreach (var tmpInputFileList in ReturnDaedalusFiles(FileHelper.GetAllRelativeFilePaths(tmpRootPath), inDataContainer).Split(50))
                 {
                     tmpMax++;
                     Queue.AddTask((inO3, inE3) =>
                     {
                         foreach (var tmpFileName in tmpInputFileList)
                         {
-                            var tmpLoader = new LoadDeadalusFile(inDataContainer, tmpFileName);
+                            var tmpLoader = new LoadDaedalusFile(inDataContainer, tmpFileName);
                             tmpLoader.Run();
                         }
                         // The counter is raised from up to 3 worker threads, so atomically.
@@ -91,7 +91,7 @@ namespace GothicQuestVerwaltung.Helper
             Queue.AlleAufgabenBeendetEvent += tmpAction;
         }
 
-        private static IEnumerable<string> ReturnDeadalusFiles(IEnumerable<string> inFileList, RuntimeData inDataContainer)
+        private static IEnumerable<string> ReturnDaedalusFiles(IEnumerable<string> inFileList, RuntimeData inDataContainer)
         {
             foreach (var tmpFile in inFileList)
             {

@@ -51,7 +51,7 @@ namespace GothicQuestVerwaltung.UI
             // follow the load.
             if(Settings.Instance().Autoload)
             {
-                LoadData_CLicked(sender, e);
+                LoadData_Clicked(sender, e);
             }
         }
 
@@ -87,7 +87,7 @@ namespace GothicQuestVerwaltung.UI
         {
             // Action and loading events can come from worker threads, so control state is changed
             // through the dispatcher. Invoke waits until the UI thread has run it.
-            DispatcherIncoke(() => 
+            DispatcherInvoke(() => 
             {
                 Load.IsEnabled = inActionEnded;
             });
@@ -95,7 +95,7 @@ namespace GothicQuestVerwaltung.UI
 
         private void DataLoadingEventCalled(bool inDataLoaded)
         {
-            DispatcherIncoke(() => 
+            DispatcherInvoke(() => 
             {
                 Validate.IsEnabled = inDataLoaded;
                 Load.IsEnabled = inDataLoaded;
@@ -104,7 +104,7 @@ namespace GothicQuestVerwaltung.UI
             });
         }
 
-        private void DispatcherIncoke(Action inAction)
+        private void DispatcherInvoke(Action inAction)
         {
             Dispatcher.Invoke(inAction);
         }
@@ -211,7 +211,7 @@ namespace GothicQuestVerwaltung.UI
             Settings.Instance().Save();
         }
 
-        private void LoadData_CLicked(object sender, EventArgs e)
+        private void LoadData_Clicked(object sender, EventArgs e)
         {
             // Settings are saved before clearing, so the chosen path persists even if loading
             // fails. InitializeData then reads it back.
@@ -279,7 +279,7 @@ namespace GothicQuestVerwaltung.UI
             }
         }
 
-        private void Validation_CLicked(object sender, RoutedEventArgs e)
+        private void Validation_Clicked(object sender, RoutedEventArgs e)
         {
             RuntimeData.Event.ActionStarted();
             List<Message> tmpFullList = new List<Message>();
@@ -404,14 +404,14 @@ namespace GothicQuestVerwaltung.UI
                 }
             }
 
-            FileHelper.OpenDedalusFileInEditor(tmpPath);
+            FileHelper.OpenDaedalusFileInEditor(tmpPath);
         }
 
         /// <summary>
         /// A context menu opens only on right-click by default, so the left-click opens it
         /// explicitly below the button.
         /// </summary>
-        private void NpcDropdDownMenuButton_Clicked(object sender, RoutedEventArgs e)
+        private void NpcDropDownMenuButton_Clicked(object sender, RoutedEventArgs e)
         {
             (sender as Button).ContextMenu.IsEnabled = true;
             (sender as Button).ContextMenu.PlacementTarget = (sender as Button);
@@ -441,7 +441,7 @@ namespace GothicQuestVerwaltung.UI
                 }
             }
 
-            FileHelper.OpenDedalusFileInEditor(tmpPath);
+            FileHelper.OpenDaedalusFileInEditor(tmpPath);
         }
 
         private void CopyAllButtonClicked(object sender, RoutedEventArgs e)

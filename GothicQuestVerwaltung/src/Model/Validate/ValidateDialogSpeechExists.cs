@@ -75,12 +75,12 @@ namespace GothicQuestVerwaltung.Model.Validate
                 tmpData.children = new List<IParseTree>() { tmpItem };
                 // Clears the output list left by the previous block so each block is judged on its
                 // own outputs.
-                tmpOtherDict.Remove(FrameworkFunctionDefintions.AIOutputString);
+                tmpOtherDict.Remove(FrameworkFunctionDefinitions.AIOutputString);
                 // Self and other are swapped here: the "other" parameter gets the self dictionary
                 // and self gets the other dictionary, so the AI_Output handler writes into
                 // tmpOtherDict.
                 var tmpFunctionResult = FunctionCaller.CallFunction(tmpData, inRuntimeData, new FunctionBaseData(FunctionCaller.Self, "other"), new FunctionParameterSettings().Add("other", tmpSelfDict).Add(FunctionCaller.Self, tmpOtherDict));
-                var tmpAIOutput = FrameworkFunctionDefintions.GetOrCreateListFromDict<AIOutput>(tmpOtherDict, FrameworkFunctionDefintions.AIOutputString);
+                var tmpAIOutput = FrameworkFunctionDefinitions.GetOrCreateListFromDict<AIOutput>(tmpOtherDict, FrameworkFunctionDefinitions.AIOutputString);
                 if (tmpAIOutput.Count > 0)
                 {
                     foreach (var tmpOutput in tmpAIOutput)

@@ -29,7 +29,7 @@ namespace GothicQuestVerwaltung.UI.Parts
     {
       InitializeComponent();
       VisibleChanged(false);
-      Loaded                          += LoadedEvent;
+      Loaded                          += HelpControlLoaded;
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ namespace GothicQuestVerwaltung.UI.Parts
     /// The handler is removed when the window closes, so the shared Events object stops calling
     /// this control.
     /// </summary>
-    private void LoadedEvent(object sender, RoutedEventArgs e)
+    private void HelpControlLoaded(object sender, RoutedEventArgs e)
     {
       var tmpWindow = Window.GetWindow(this);
       var tmpData   = tmpWindow as IHasRuntimeData;

@@ -11,12 +11,12 @@ namespace GothicQuestVerwaltung.Helper
     /// Parses one script file, or StringToParse when it is set, into the runtime data: its
     /// functions, instances, NPCs, dialogs and items.
     /// </summary>
-    public class LoadDeadalusFile
+    public class LoadDaedalusFile
     {
         private readonly RuntimeData _data;
         private readonly string _filePath;
 
-        public LoadDeadalusFile(RuntimeData inData, string inFilePath)
+        public LoadDaedalusFile(RuntimeData inData, string inFilePath)
         {
             _data = inData;
             _filePath = inFilePath;

@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace GothicQuestVerwaltung.Helper
 {
-    public static class DeadalusParserHelper
+    public static class DaedalusParserHelper
     {
         /// <summary>
         /// Returns null when the function node has no children, for example one built by hand.

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace GothicQuestVerwaltung.Helper
 {
-    public static class FrameworkFunctionDefintions
+    public static class FrameworkFunctionDefinitions
     {
         /// <summary>
         /// Keys under which routine parts and spoken outputs are collected in an object's
@@ -16,7 +16,7 @@ namespace GothicQuestVerwaltung.Helper
         /// Registers the built-in script functions the validators rely on; TryAdd keeps any handler
         /// already registered under the same name.
         /// </summary>
-        public static void Inizialize(RuntimeData inRuntimeData)
+        public static void Initialize(RuntimeData inRuntimeData)
         {
             CreateDayRoutineEntry(inRuntimeData, "TA_Min");
             CreateAIOutputEntry(inRuntimeData);
