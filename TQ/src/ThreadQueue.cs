@@ -193,19 +193,19 @@ namespace TQ
 
 		private bool allAsleep()
 		{
-			int i = 0;
+			int busyCount = 0;
 			lock (ThreadState)
-				for (int a = 0; a < ThreadState.Length; a++)
-				if (ThreadState[a])
-					i++;
+				for (int i = 0; i < ThreadState.Length; i++)
+				if (ThreadState[i])
+					busyCount++;
 			// Counts busy slots; true when only the calling thread is still busy.
-			return i==1;
+			return busyCount==1;
 		}
 
 		private int getId()
 		{
-			string[] a = Thread.CurrentThread.Name.Split(':');
-			Int32.TryParse(a[0], out int ret);
+			string[] nameParts = Thread.CurrentThread.Name.Split(':');
+			Int32.TryParse(nameParts[0], out int ret);
 			return ret;
 		}
 

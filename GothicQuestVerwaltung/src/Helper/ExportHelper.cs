@@ -52,7 +52,7 @@ namespace GothicQuestVerwaltung.Helper
 
                     // The whole quest script is read once per quest so each line's comment text
                     // can be looked up below.
-                    string[] gothicScriptPath = File.ReadAllLines(Path.Combine(Settings.Instance().GothicPath, relativeQuestPath), GothicDataHelper.Encoding);
+                    string[] gothicScriptLines = File.ReadAllLines(Path.Combine(Settings.Instance().GothicPath, relativeQuestPath), GothicDataHelper.Encoding);
 
                     foreach (AIOutput tmpElement in GothicDataHelper.ReturnAIOutputStrings(functionDef, inRuntimeData).SelectMany(inItem => inItem))
                     {
@@ -101,7 +101,7 @@ namespace GothicQuestVerwaltung.Helper
                                 Output.Append("<td>");
                                 // The first script line that contains the function name supplies
                                 // the spoken text.
-                                var outputFromSkript = gothicScriptPath.FirstOrDefault(inItem => inItem.Contains(tmpElement.Text));
+                                var outputFromSkript = gothicScriptLines.FirstOrDefault(inItem => inItem.Contains(tmpElement.Text));
 
                                 if (!string.IsNullOrWhiteSpace(outputFromSkript))
                                 {
@@ -184,11 +184,11 @@ namespace GothicQuestVerwaltung.Helper
                 // The old definition is found by its "INSTANCE name (" header, ignoring case and
                 // spacing.
                 var tmpOldInstance = Regex.Match(tmpFile, @"INSTANCE\s+" + Regex.Escape(inName) + @"\s*\(", RegexOptions.IgnoreCase);
-                var tmpOldInstancerPos = tmpOldInstance.Success ? tmpOldInstance.Index : -1;
+                var tmpOldInstancePos = tmpOldInstance.Success ? tmpOldInstance.Index : -1;
 
                 // The length of the first chunk from the splitter decides how much of the old
                 // definition is replaced.
-                var tmpList = FileSplitHelper.FileDataSplitter(tmpFile.Substring(tmpOldInstancerPos), 5).ToList();
+                var tmpList = FileSplitHelper.FileDataSplitter(tmpFile.Substring(tmpOldInstancePos), 5).ToList();
 
                 int tmpLength = 0;
 
@@ -203,9 +203,9 @@ namespace GothicQuestVerwaltung.Helper
 
                 // Text before and after the old definition is kept unchanged around the new
                 // instance text.
-                string tmpReplacedFile = tmpFile.Substring(0, tmpOldInstancerPos)
+                string tmpReplacedFile = tmpFile.Substring(0, tmpOldInstancePos)
                     + inInstanceText
-                    + tmpFile.Substring(tmpOldInstancerPos + tmpLength);
+                    + tmpFile.Substring(tmpOldInstancePos + tmpLength);
 
                 File.WriteAllText(filePath, tmpReplacedFile, GothicDataHelper.Encoding);
             }

@@ -72,7 +72,7 @@ namespace GothicQuestVerwaltung.Helper
             "text[1]"
         };
 
-        private static Dictionary<string, int> SpezialSortOrderWOrkingDict = null;
+        private static Dictionary<string, int> SpezialSortOrderWorkingDict = null;
 
         /// <summary>
         /// The lookup dictionary is built lazily on first call; a duplicate entry in
@@ -80,17 +80,17 @@ namespace GothicQuestVerwaltung.Helper
         /// </summary>
         private static string ColumnOrder(string inColumnName)
         {
-            if (SpezialSortOrderWOrkingDict==null)
+            if (SpezialSortOrderWorkingDict==null)
             {
                 var tmpDict = new Dictionary<string, int>();
                 for (int i=0;i<SpezialSortOrder.Length;i++)
                 {
                     tmpDict.Add(SpezialSortOrder[i],i);
                 }
-                SpezialSortOrderWOrkingDict = tmpDict;
+                SpezialSortOrderWorkingDict = tmpDict;
             }
 
-            if (SpezialSortOrderWOrkingDict.TryGetValue(inColumnName, out int tmpResult))
+            if (SpezialSortOrderWorkingDict.TryGetValue(inColumnName, out int tmpResult))
             {
                 return tmpResult.ToString("0000");
             }

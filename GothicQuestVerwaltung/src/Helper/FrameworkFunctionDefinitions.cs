@@ -56,15 +56,15 @@ namespace GothicQuestVerwaltung.Helper
                 inObject.GetOrCreateListFromDict<AIOutput>(AIOutputString).Add(tmpAIOutput);
             });
         }
-        private static void CreateDayRoutineEntry(RuntimeData inRuntimeData, string tmpRoutineName)
+        private static void CreateDayRoutineEntry(RuntimeData inRuntimeData, string inRoutineName)
         {
-            tmpRoutineName = tmpRoutineName.ToUpper();
-            inRuntimeData.CoreFunctions.TryAdd(tmpRoutineName, (Dictionary<string, object> inObject, List<object> inData) =>
+            inRoutineName = inRoutineName.ToUpper();
+            inRuntimeData.CoreFunctions.TryAdd(inRoutineName, (Dictionary<string, object> inObject, List<object> inData) =>
             {
-                AddRoutineToObject(tmpRoutineName, inObject, inData);
+                AddRoutineToObject(inRoutineName, inObject, inData);
             });
         }
-        private static void AddRoutineToObject(string tmpRoutineName, Dictionary<string, object> inObject, List<object> inData)
+        private static void AddRoutineToObject(string inRoutineName, Dictionary<string, object> inObject, List<object> inData)
         {
             var tmpNew = new DayRoutinePart();
             // The location is the last argument; hours and minutes come from arguments 1 to 4, and
@@ -83,14 +83,14 @@ namespace GothicQuestVerwaltung.Helper
         /// Creates and stores an empty list on first use; if the key holds another type, the result
         /// is null.
         /// </summary>
-        public static List<T> GetOrCreateListFromDict<T>(this Dictionary<string, object> inObject, string inIDentifier)
+        public static List<T> GetOrCreateListFromDict<T>(this Dictionary<string, object> inObject, string inIdentifier)
         {
-            if (!inObject.TryGetValue(inIDentifier, out var tmpRoutines))
+            if (!inObject.TryGetValue(inIdentifier, out var tmpList))
             {
-                tmpRoutines = new List<T>();
-                inObject.Add(inIDentifier, tmpRoutines);
+                tmpList = new List<T>();
+                inObject.Add(inIdentifier, tmpList);
             }
-            return tmpRoutines as List<T>;
+            return tmpList as List<T>;
         }
         /// <summary>
         /// A dictionary argument yields its value under the empty key, or an empty string; null

@@ -157,7 +157,7 @@ namespace GothicQuestVerwaltung.Helper
                     {
                         // Var declaration
                         var tmpType = tmpStatement.varDecl().typeReference().GetText();
-                        var tmpVaArrayDecl = tmpStatement.varDecl().varArrayDecl();
+                        var tmpVarArrayDecl = tmpStatement.varDecl().varArrayDecl();
                         var tmpVarValueMultipleDecl = tmpStatement.varDecl().varValueDecl();
                         var tmpVarname = tmpStatement.varDecl().Var().GetText();
 
@@ -187,7 +187,7 @@ namespace GothicQuestVerwaltung.Helper
 
                         // Array declarations have no duplicate check, so declaring an existing
                         // name throws.
-                        foreach (var tmpVarDecl in tmpVaArrayDecl)
+                        foreach (var tmpVarDecl in tmpVarArrayDecl)
                         {
                             tmpCurrentProp.Add(tmpVarDecl.GetName(), null);
                             inTypeDict.Add(tmpVarDecl.GetName(), tmpType);
@@ -284,13 +284,13 @@ namespace GothicQuestVerwaltung.Helper
                     {
                         var tmpReturn = tmpStatement.returnStatement();
 
-                        var tmpHasReturnValue = tmpReturn.expressionBlock();
-                        if (tmpHasReturnValue == null)
+                        var tmpReturnValue = tmpReturn.expressionBlock();
+                        if (tmpReturnValue == null)
                         {
                             return null;
                         }
 
-                        return ExpressionBlockHandling(tmpHasReturnValue);
+                        return ExpressionBlockHandling(tmpReturnValue);
                     }
                     else
                     {
@@ -314,30 +314,30 @@ namespace GothicQuestVerwaltung.Helper
         /// arguments are wrapped, see FuncCallContextResolver. Otherwise, and for a scope without
         /// that entry such as an NPC, the source text itself is the value.
         /// </summary>
-        private static object GetActualValueForExpression(Dictionary<string, Dictionary<string, object>> inVarDictionary, ExpressionContext tmpExpr)
+        private static object GetActualValueForExpression(Dictionary<string, Dictionary<string, object>> inVarDictionary, ExpressionContext inExpression)
         {
-            object tmpLeftExpr;
-            var tmpVarname = tmpExpr.GetText();
+            object tmpValue;
+            var tmpVarname = inExpression.GetText();
 
-            if (inVarDictionary.ContainsKey(tmpVarname) && inVarDictionary[tmpVarname].TryGetValue("", out tmpLeftExpr))
+            if (inVarDictionary.ContainsKey(tmpVarname) && inVarDictionary[tmpVarname].TryGetValue("", out tmpValue))
             {
                 // Var value
             }
             else
             {
-                tmpLeftExpr = tmpVarname;
+                tmpValue = tmpVarname;
             }
 
-            return tmpLeftExpr;
+            return tmpValue;
         }
 
         /// <summary>
         /// Resolves each argument as a scope, an NPC instance or a literal, then calls a core
         /// function or a script function. The function name is upper-cased for the lookup.
         /// </summary>
-        private static object FuncCallContextResolver(RuntimeData inRuntimeData, Dictionary<string, Dictionary<string, object>> tmpVarDictionary, IParseTree tmpExpressionBLock, FunctionBaseData inFunctionBaseData)
+        private static object FuncCallContextResolver(RuntimeData inRuntimeData, Dictionary<string, Dictionary<string, object>> inVarDictionary, IParseTree inExpressionBlock, FunctionBaseData inFunctionBaseData)
         {
-            var tmpStatement = ((FuncCallValueContext)tmpExpressionBLock).funcCall();
+            var tmpStatement = ((FuncCallValueContext)inExpressionBlock).funcCall();
             var FunctionName = tmpStatement.nameNode().GetText()?.ToUpper();
             var tmpParam = new FunctionParameterSettings();
             // Only vars to dict when vars are present;
@@ -350,7 +350,7 @@ namespace GothicQuestVerwaltung.Helper
                 var tmpArgumentName = tmpArgument.GetText();
                 Dictionary<string, object> tmpVarProp;
                 //Var
-                if (tmpVarDictionary.TryGetValue(tmpArgumentName, out tmpVarProp))
+                if (inVarDictionary.TryGetValue(tmpArgumentName, out tmpVarProp))
                 {
                     // FunctionParameterSettings.Add is given the argument text as the key, so the
                     // callee finds it only by position unless the names happen to match.
@@ -377,7 +377,7 @@ namespace GothicQuestVerwaltung.Helper
             {
                 // Core functions receive only the caller's "self" scope and the positional values,
                 // and they change that scope in place.
-                tmpCoreFunction(tmpVarDictionary[Self], tmpvars);
+                tmpCoreFunction(inVarDictionary[Self], tmpvars);
                 return default;
             }
             else if (inRuntimeData.Functions.TryGetValue(FunctionName, out var tmpFunction))
@@ -386,10 +386,10 @@ namespace GothicQuestVerwaltung.Helper
                 {
                     foreach (var tmpVar in inFunctionBaseData.AdditionalFunctionParamsList)
                     {
-                        if (tmpVarDictionary.ContainsKey(tmpVar))
+                        if (inVarDictionary.ContainsKey(tmpVar))
                         {
                             // Passes the named extra scopes on to the callee, for example "self".
-                            tmpParam.Add(tmpVar, tmpVarDictionary[tmpVar]);
+                            tmpParam.Add(tmpVar, inVarDictionary[tmpVar]);
                         }
                         // No variable with this name available at this time
                     }

@@ -52,8 +52,8 @@ namespace GothicQuestVerwaltung.Helper
 
                 if (inData.Functions.TryGetValue(tmpName, out var tmpFunction))
                 {
-                    // Only functions for which IsDialog returns true are run.
-                    if (tmpFunction.IsDialog() == false)
+                    // Only functions for which IsDayRoutine returns true are run.
+                    if (tmpFunction.IsDayRoutine() == false)
                     {
 
                         continue;

@@ -34,12 +34,12 @@ namespace GothicQuestVerwaltung.Helper
             }
         }
 
-        public static GothicCharacter GetGothicChar(this InstanceDefContext tmpInstance, string inPath, RuntimeData inData)
+        public static GothicCharacter GetGothicChar(this InstanceDefContext inInstance, string inPath, RuntimeData inData)
         {
-            var tmpInstancePublicFields = FunctionCaller.Create(tmpInstance, inData);
+            var tmpInstancePublicFields = FunctionCaller.Create(inInstance, inData);
 
             var tmpNewChar = new GothicCharacter();
-            tmpNewChar.CharacterId = tmpInstance.GetName();
+            tmpNewChar.CharacterId = inInstance.GetName();
             // The quotes around the script string literal are removed.
             tmpNewChar.Name = tryGet(tmpInstancePublicFields, "name")?.ToString().Trim(new char[] { '"' });
             tmpNewChar.InstanceName = tryGet(tmpInstancePublicFields, "npctype")?.ToString();
@@ -55,25 +55,25 @@ namespace GothicQuestVerwaltung.Helper
             return tmpNewChar;
         }
 
-        private static object tryGet(this Dictionary<string, object> tmpInstancePublicFields, string inKey)
+        private static object tryGet(this Dictionary<string, object> inFields, string inKey)
         {
-            tmpInstancePublicFields.TryGetValue(inKey, out var outVal);
+            inFields.TryGetValue(inKey, out var outVal);
             return outVal;
         }
 
 
-        public static Quest GetDialog(this InstanceDefContext tmpInstance)
+        public static Quest GetDialog(this InstanceDefContext inInstance)
         {
-            var tmpInstancePublicFields = tmpInstance.GetAllInstancePublicFields().ToList();
+            var tmpInstancePublicFields = inInstance.GetAllInstancePublicFields().ToList();
 
 
             var tmpNewDialog = new Quest();
             tmpNewDialog.CharacterId = tmpInstancePublicFields.GetValueForContext("npc")?.ToString();
-            tmpNewDialog.Id = tmpInstance.GetName();
+            tmpNewDialog.Id = inInstance.GetName();
             // A failed parse leaves IsPermanent at its default value.
-            if (bool.TryParse(tmpInstancePublicFields.GetValueForContext("permanent"), out var tmpIsPermament))
+            if (bool.TryParse(tmpInstancePublicFields.GetValueForContext("permanent"), out var tmpIsPermanent))
             {
-                tmpNewDialog.IsPermanent = tmpIsPermament;
+                tmpNewDialog.IsPermanent = tmpIsPermanent;
             }
             tmpNewDialog.Dialog = new Dialog();
             tmpNewDialog.Dialog.ParentId = tmpNewDialog.Id;

@@ -26,7 +26,7 @@ namespace GothicQuestVerwaltung.Helper
         }
         public static List<DaedalusParser.FunctionDefContext> TryGetFunctions(this IParseTree inTreeElement)
         {
-            IEnumerable<IParseTree> instances = ParseTreeHelper.FindTreeElements(inItem =>
+            IEnumerable<IParseTree> functions = ParseTreeHelper.FindTreeElements(inItem =>
             {
                 if (inItem is DaedalusParser.FunctionDefContext)
                 {
@@ -35,7 +35,7 @@ namespace GothicQuestVerwaltung.Helper
                 return false;
             }, inTreeElement);
 
-            return instances.Cast<DaedalusParser.FunctionDefContext>().ToList();
+            return functions.Cast<DaedalusParser.FunctionDefContext>().ToList();
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace GothicQuestVerwaltung.Helper
             return true;
         }
 
-        public static bool IsDialog(this DaedalusParser.FunctionDefContext inTreeElement)
+        public static bool IsDayRoutine(this DaedalusParser.FunctionDefContext inTreeElement)
         {
             List<DaedalusParser.StatementContext> subList = FindTreeElements(inItem =>
             {
@@ -190,8 +190,8 @@ namespace GothicQuestVerwaltung.Helper
         {
             IParseTree tmpValueNode = FindTreeElement(inItem =>
             {
-                var castSimpleExpression = inItem as DaedalusParser.StatementContext;
-                var castAssignment = castSimpleExpression?.assignment();
+                var castStatement = inItem as DaedalusParser.StatementContext;
+                var castAssignment = castStatement?.assignment();
                 // Compares the left side's text exactly, so the match is case-sensitive.
                 if (castAssignment?.complexReferenceLeftSide()?.GetText() == inVarName)
                 {
@@ -233,7 +233,7 @@ namespace GothicQuestVerwaltung.Helper
         /// Depth-first, pre-order; the first non-null result from the searcher wins and stops the
         /// search.
         /// </summary>
-        public static IParseTree FindTreeElement(Func<IParseTree, IParseTree> inSerarcher, IParseTree inParent)
+        public static IParseTree FindTreeElement(Func<IParseTree, IParseTree> inSearcher, IParseTree inParent)
         {
             if (inParent == null)
             {
@@ -241,7 +241,7 @@ namespace GothicQuestVerwaltung.Helper
                 return inParent;
             }
 
-            IParseTree searchResult = inSerarcher(inParent);
+            IParseTree searchResult = inSearcher(inParent);
             if (searchResult != null)
             {
                 return searchResult;
@@ -250,7 +250,7 @@ namespace GothicQuestVerwaltung.Helper
             for (int tmpI = 0; tmpI < inParent.ChildCount; tmpI++)
             {
                 IParseTree tmpChild = inParent.GetChild(tmpI);
-                searchResult = FindTreeElement(inSerarcher, tmpChild);
+                searchResult = FindTreeElement(inSearcher, tmpChild);
                 if (searchResult != null)
                 {
                     return searchResult;
@@ -263,7 +263,7 @@ namespace GothicQuestVerwaltung.Helper
         /// The searcher returns true to yield the node and descend, false to descend only, null to
         /// skip the node and its whole subtree.
         /// </summary>
-        public static IEnumerable<IParseTree> FindTreeElements(Func<IParseTree, bool?> inSerarcher, IParseTree inParent)
+        public static IEnumerable<IParseTree> FindTreeElements(Func<IParseTree, bool?> inSearcher, IParseTree inParent)
         {
             if (inParent == null)
             {
@@ -271,7 +271,7 @@ namespace GothicQuestVerwaltung.Helper
             }
 
             // Lazy: the tree is walked only as the caller enumerates.
-            var tmpUseElement = inSerarcher(inParent);
+            var tmpUseElement = inSearcher(inParent);
             if (tmpUseElement != null)
             {
                 if (tmpUseElement == true)
@@ -282,7 +282,7 @@ namespace GothicQuestVerwaltung.Helper
                 for (int tmpI = 0; tmpI < inParent.ChildCount; tmpI++)
                 {
                     IParseTree tmpChild = inParent.GetChild(tmpI);
-                    IEnumerable<IParseTree> tmpResult = FindTreeElements(inSerarcher, tmpChild);
+                    IEnumerable<IParseTree> tmpResult = FindTreeElements(inSearcher, tmpChild);
                     if (tmpResult != null)
                     {
                         foreach (IParseTree tmpData in tmpResult)

@@ -254,11 +254,11 @@ namespace GothicQuestVerwaltung.UI
             RoutinePanel.Children.Clear();
             RoutinePanel.RowDefinitions.Clear();
 
-            List<FullDayRoutine> tmpRoutinList = GothicCharacterHelper.GetAllDayRoutine(CurrentlySelected, RuntimeData).OrderBy(inItem => inItem.Routine.Count).ToList();
+            List<FullDayRoutine> tmpRoutineList = GothicCharacterHelper.GetAllDayRoutine(CurrentlySelected, RuntimeData).OrderBy(inItem => inItem.Routine.Count).ToList();
             int tmpMax = 3;
             // There is one row per three routines plus one: 7 routines give 3 rows, 6 give 3 with
             // the last one empty, and none give 1.
-            for (int i = 0; i <= (tmpRoutinList.Count/tmpMax); i++)
+            for (int i = 0; i <= (tmpRoutineList.Count/tmpMax); i++)
             {
                 RoutinePanel.RowDefinitions.Add(new RowDefinition {Height = GridLength.Auto});
             }
@@ -266,7 +266,7 @@ namespace GothicQuestVerwaltung.UI
             int j = 0;
             // Placement uses descending routine count, so the ordering applied when the list was
             // built does not decide the layout.
-            foreach (FullDayRoutine routine in tmpRoutinList.OrderByDescending(inItem => inItem.Routine.Count))
+            foreach (FullDayRoutine routine in tmpRoutineList.OrderByDescending(inItem => inItem.Routine.Count))
             {
                 Grid grid = UIHelper.CreateNamesList(routine.Routine, routine.FunctionName);
                 // Three routines fill each row; the fifth routine (j = 4) lands in column 1, row
@@ -299,9 +299,9 @@ namespace GothicQuestVerwaltung.UI
                     {
                         List<Message> tmpList = new List<Message>();
 
-                        foreach (var abc in tmpValidator.Instance.Validate(RuntimeData))
+                        foreach (var tmpMessage in tmpValidator.Instance.Validate(RuntimeData))
                         {
-                            tmpList.Add(abc);
+                            tmpList.Add(tmpMessage);
                             if (tmpList.Count % 1000 == 0)
                             {
                                 new LogEntry($"{tmpList.Count} Validierungsfehler gefunden").Save();
@@ -453,7 +453,7 @@ namespace GothicQuestVerwaltung.UI
                 return;
             }
 
-            CollectionView points = (CollectionView)CollectionViewSource.GetDefaultView(lvUsers.ItemsSource);
+            CollectionView tmpView = (CollectionView)CollectionViewSource.GetDefaultView(lvUsers.ItemsSource);
 
             StreamWriter tmpWriter = new StreamWriter(new MemoryStream());
             var tmpCsv = new CsvWriter(tmpWriter);
@@ -463,7 +463,7 @@ namespace GothicQuestVerwaltung.UI
             tmpCsv.NextRecord();
 
             // Iterating the view exports rows in the current filter and sort order.
-            foreach (object tmpItem in points)
+            foreach (object tmpItem in tmpView)
             {
                 GothicCharacter tmpCharacter = (GothicCharacterView)tmpItem;
                 tmpCsv.WriteField(tmpCharacter.Name);
@@ -493,9 +493,9 @@ namespace GothicQuestVerwaltung.UI
                 // The target name is the dropped file name in upper case, e.g. "hello.wav" becomes
                 // "HELLO.WAV".
                 string tmpName = (Path.GetFileNameWithoutExtension(tmpFile) + Path.GetExtension(tmpFile)).ToUpper();
-                string tmpOuput = Path.Combine(tmpPath, tmpName);
+                string tmpOutput = Path.Combine(tmpPath, tmpName);
 
-                if (File.Exists(tmpOuput))
+                if (File.Exists(tmpOutput))
                 {
                     // The user is asked at most once per drop. That answer applies to every
                     // further existing file: "No" skips them, and new files are always copied.
@@ -510,14 +510,14 @@ namespace GothicQuestVerwaltung.UI
 
                     if (tmpCopy == true)
                     {
-                        File.Copy(tmpFile, tmpOuput, true);
+                        File.Copy(tmpFile, tmpOutput, true);
                     }
                     continue;
                 }
 
                 // This copy is reached only when the target does not exist, so no overwrite flag
                 // is needed.
-                File.Copy(tmpFile, tmpOuput);
+                File.Copy(tmpFile, tmpOutput);
             }
         }
 

@@ -79,9 +79,9 @@ namespace GothicQuestVerwaltung.UI
     private void CheckBox_Checked(object sender, RoutedEventArgs e)
     {
       var tmpCheckBox = sender as CheckBox;
-      foreach (ValidatorSettings tmpValidatorSettingse in ValidationGrid.ItemsSource)
-        if ((object) tmpValidatorSettingse.Text == tmpCheckBox.Tag)
-          tmpValidatorSettingse.Save();
+      foreach (ValidatorSettings tmpValidatorSettings in ValidationGrid.ItemsSource)
+        if ((object) tmpValidatorSettings.Text == tmpCheckBox.Tag)
+          tmpValidatorSettings.Save();
     }
 
     /// <summary>

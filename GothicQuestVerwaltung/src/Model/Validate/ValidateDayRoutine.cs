@@ -12,10 +12,10 @@ namespace GothicQuestVerwaltung.Model.Validate
         {
             foreach (var tmpCharacter in inRuntimeData.NPCs.Values)
             {
-                var tmpMainRoutine = tmpCharacter.GetAllDayRoutine(inRuntimeData);
-                foreach (var tmpRoutine in tmpMainRoutine)
+                var tmpRoutines = tmpCharacter.GetAllDayRoutine(inRuntimeData);
+                foreach (var tmpRoutine in tmpRoutines)
                 {
-                    foreach (var tmpMessage in ValidateDialog(tmpRoutine))
+                    foreach (var tmpMessage in ValidateRoutine(tmpRoutine))
                     {
                         tmpMessage.BaseObjectName = tmpCharacter.CharacterId?.ToLower();
                         yield return tmpMessage;
@@ -28,7 +28,7 @@ namespace GothicQuestVerwaltung.Model.Validate
         /// Checks that the routine parts chain end to start through one whole day with no gap and
         /// no surplus part.
         /// </summary>
-        public static IEnumerable<Message> ValidateDialog(FullDayRoutine inFullDayRoutine)
+        public static IEnumerable<Message> ValidateRoutine(FullDayRoutine inFullDayRoutine)
         {
             // Fewer than two parts are reported as too short without checking the chain.
             if (inFullDayRoutine.Routine.Count < 2)
@@ -40,11 +40,11 @@ namespace GothicQuestVerwaltung.Model.Validate
                 yield break;
             }
             List<DayRoutinePart> tmpUsedList = new List<DayRoutinePart>();
-            var inDayRoutine = inFullDayRoutine.Routine;
-            DayRoutinePart tmpCurrent = inDayRoutine[0];
+            var tmpDayRoutine = inFullDayRoutine.Routine;
+            DayRoutinePart tmpCurrent = tmpDayRoutine[0];
             // Parts are taken out of this copy as they join the chain, so what is left at the end
             // is surplus.
-            var tmpOtherList = inDayRoutine.ToList();
+            var tmpOtherList = tmpDayRoutine.ToList();
             while (tmpOtherList.Count > 0)
             {
                 // A part ending at 24 may be followed by one starting at 0:00, which closes the
@@ -60,7 +60,7 @@ namespace GothicQuestVerwaltung.Model.Validate
                 tmpCurrent = tmpNext;
                 tmpOtherList.Remove(tmpNext);
                 // Back at the first part the day is closed; what is left is surplus.
-                if (tmpNext == inDayRoutine[0])
+                if (tmpNext == tmpDayRoutine[0])
                 {
                     break;
                 }
