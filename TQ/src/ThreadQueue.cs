@@ -69,7 +69,7 @@ namespace TQ
 				
 			if (allTasksFinishedEvent.AllTasksFinishedEvent != null)
 			{
-				Action<object,EventArgs> func = (inTask as IThreadQueueAllTasksFinishedEvent).AllTasksFinishedEvent;
+				Action<object,EventArgs> func = allTasksFinishedEvent.AllTasksFinishedEvent;
 				if(!TasksForDelegate.TryGetValue(func, out List<IThreadQueueTask> value))
 				{
 					value = new List<IThreadQueueTask>();
@@ -211,11 +211,10 @@ namespace TQ
 
 		internal void setAnzThreads(int anz)
 		{
-			int len = anz;
-			threads = new Thread[len];
+			threads = new Thread[anz];
 			lock(ThreadState)
-				ThreadState = new bool[len];
-			for (int i = 0; i < len; i++ )
+				ThreadState = new bool[anz];
+			for (int i = 0; i < anz; i++ )
 			{
 				threads[i] = new Thread(this.run);
 				threads[i].IsBackground = true;
@@ -227,7 +226,7 @@ namespace TQ
 			}
 			// Waits until every thread is in its idle wait, so no interrupt from the first AddTask
 			// is left pending in a thread that then runs a task.
-			while (AliveCount > -len)
+			while (AliveCount > -anz)
 				Thread.Sleep(1);
 		}
 

@@ -67,7 +67,6 @@ namespace GothicQuestVerwaltung.Helper
                 }
             }
             var tmpStatement = DaedalusParserHelper.StatementBlock(inFunction);
-            var tmpTypes = inFunction.typeReference();
             return RunCodeBlock(tmpStatement, inRuntimeData, tmpVarDictionary, tmpTypeDict, inAdditionalParams);
 
         }
@@ -89,10 +88,6 @@ namespace GothicQuestVerwaltung.Helper
             {
                 if (tmpBlockCodeElement is IfBlockStatementContext tmpIfBlock)
                 {
-                    // These counts are taken but never used to unwind the scopes.
-                    var tmpOldVarStackCount = inVarDictionary.Count;
-                    var tmpOldVarStackTypeCount = inTypeDict.Count;
-
                     foreach (var tmpIfElement in tmpIfBlock.children)
                     {
                         if (tmpIfElement is IfBlockContext tmpIfCondition)
@@ -159,7 +154,6 @@ namespace GothicQuestVerwaltung.Helper
                         var tmpType = tmpStatement.varDecl().typeReference().GetText();
                         var tmpVarArrayDecl = tmpStatement.varDecl().varArrayDecl();
                         var tmpVarValueMultipleDecl = tmpStatement.varDecl().varValueDecl();
-                        var tmpVarname = tmpStatement.varDecl().Var().GetText();
 
                         Dictionary<string, object> tmpCurrentProp;
                         // Declarations always go into the "self" scope, which is created on first

@@ -19,7 +19,7 @@ namespace GothicQuestVerwaltung.Helper
                     // The routine is run with this instance's fields as "self". Core functions are
                     // expected to record the parts under DailyRoutineFixString in that same
                     // dictionary.
-                    var x = FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
+                    FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
                     if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefinitions.DailyRoutineFixString))
                     {
                         var tmpResult = new FullDayRoutine { FunctionName = tmpFunctionName?.ToString() };
@@ -59,7 +59,7 @@ namespace GothicQuestVerwaltung.Helper
                         continue;
                     }
 
-                    var x = FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
+                    FunctionCaller.CallFunction(tmpFunction, inData, new FunctionBaseData(new string[] { FunctionCaller.Self }), new FunctionParameterSettings().Add(FunctionCaller.Self, tmpInstancePublicFields));
                     if (tmpInstancePublicFields.ContainsKey(FrameworkFunctionDefinitions.DailyRoutineFixString))
                     {
                         var tmpResultObject = new FullDayRoutine { FunctionName = tmpName };

@@ -68,7 +68,7 @@ namespace GothicQuestVerwaltung.UI
             foreach (UIElement tmpItem in MainGrid.Children)
             {
                 if (tmpItem is Control)
-                    ((tmpItem as Control)).IsEnabled = Enabled;
+                    (tmpItem as Control).IsEnabled = Enabled;
             }
         }
 
@@ -80,7 +80,6 @@ namespace GothicQuestVerwaltung.UI
                 return;
             }
 
-            IList<string> tmpMainFlags = AvailableMainFlags;
             TranslationHelper tmpTranslator = TranslationHelper.Instance();
           
             //base props
@@ -116,7 +115,6 @@ namespace GothicQuestVerwaltung.UI
             TbxText4.Text = _item.Text[4];
             TbxCount4.Text = _item.Count[4];
             TbxText5.Text = _item.Text[5];
-            string tmp = _item.Protection["PROT_EDGE"];
             TbxCount5.Text = _item.Count[5];
             //Protection
             TbxProtection1.Text = _item.Protection["prot_edge"];

@@ -479,7 +479,7 @@ namespace GothicQuestVerwaltung.UI
         {
             var tmpFiles = (string[])e.Data.GetData(DataFormats.FileDrop);
             string tmpPath = Settings.Instance().GothicPath;
-            tmpPath = FileHelper.FindPath(tmpPath, Path.Combine("data\\SOUND\\SPEECH"), false);
+            tmpPath = FileHelper.FindPath(tmpPath, "data\\SOUND\\SPEECH", false);
             bool tmpCopy = false;
             bool tmpAsked = false;
 

@@ -79,7 +79,7 @@ namespace GothicQuestVerwaltung.Model.Validate
                 // Self and other are swapped here: the "other" parameter gets the self dictionary
                 // and self gets the other dictionary, so the AI_Output handler writes into
                 // tmpOtherDict.
-                var tmpFunctionResult = FunctionCaller.CallFunction(tmpData, inRuntimeData, new FunctionBaseData(FunctionCaller.Self, "other"), new FunctionParameterSettings().Add("other", tmpSelfDict).Add(FunctionCaller.Self, tmpOtherDict));
+                FunctionCaller.CallFunction(tmpData, inRuntimeData, new FunctionBaseData(FunctionCaller.Self, "other"), new FunctionParameterSettings().Add("other", tmpSelfDict).Add(FunctionCaller.Self, tmpOtherDict));
                 var tmpAIOutput = FrameworkFunctionDefinitions.GetOrCreateListFromDict<AIOutput>(tmpOtherDict, FrameworkFunctionDefinitions.AIOutputString);
                 if (tmpAIOutput.Count > 0)
                 {
