@@ -158,10 +158,10 @@ namespace GothicQuestVerwaltung.Helper
                         Dictionary<string, object> tmpCurrentProp;
                         // Declarations always go into the "self" scope, which is created on first
                         // use.
-                        if (inVarDictionary.TryGetValue("self", out tmpCurrentProp) == false)
+                        if (inVarDictionary.TryGetValue(Self, out tmpCurrentProp) == false)
                         {
                             tmpCurrentProp = new Dictionary<string, object>();
-                            inVarDictionary.Add("self", tmpCurrentProp);
+                            inVarDictionary.Add(Self, tmpCurrentProp);
                         }
 
                         foreach (var tmpVarDecl in tmpVarValueMultipleDecl)
@@ -194,10 +194,10 @@ namespace GothicQuestVerwaltung.Helper
                         var tmpExpressionBlock = tmpStatement.expression().children[0];
 
                         Dictionary<string, object> tmpCurrentProp;
-                        if (inVarDictionary.TryGetValue("self", out tmpCurrentProp) == false)
+                        if (inVarDictionary.TryGetValue(Self, out tmpCurrentProp) == false)
                         {
                             tmpCurrentProp = new Dictionary<string, object>();
-                            inVarDictionary.Add("self", tmpCurrentProp);
+                            inVarDictionary.Add(Self, tmpCurrentProp);
                         }
 
                         if (tmpExpressionBlock is FuncCallValueContext tmpFunctionCall)
